@@ -1,0 +1,7 @@
+namespace SollaVik.Helpers
+{
+    public static class InspectorHelper
+    {
+        public const string DEBUG = "Debugging";
+    }
+}

@@ -1,0 +1,9 @@
+namespace SollaVik
+{
+    public interface IPoolable
+    {
+        void OnEnable();
+        void OnDisable();
+        void OnDestroy();
+    }
+}

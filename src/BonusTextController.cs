@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Serialization;
 using Sirenix.OdinInspector;
 using TMPro;
 using DG.Tweening;

@@ -3,9 +3,7 @@ using Obvaria.BlipBlop.Managers;
 using DG.Tweening;
 using UnityEngine.UI;
 
-using UnityEngine.SocialPlatforms.GameCenter;
 
-using GameAnalyticsSDK;
 using SollaVik.UI.Buttons;
 
 public class GameCenterIcon : MonoBehaviour {

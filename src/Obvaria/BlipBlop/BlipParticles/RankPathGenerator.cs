@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Obvaria.BlipBlop.Controllers;
 using Obvaria.BlipBlop.Data;
-using Obvaria.BlipBlop.Registries;
 using Sirenix.OdinInspector;
 using System;
 using TMPro;

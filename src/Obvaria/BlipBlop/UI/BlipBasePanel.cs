@@ -1,18 +1,13 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Core.PathCore;
-using DG.Tweening.Plugins.Options;
 using SollaVik.Audio;
 using SollaVik.UI;
 using Obvaria.BlipBlop.Data;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using SollaVik;
 using Obvaria.BlipBlop.Managers;
-using Obvaria.BlipBlop.UI.Common;
 using Obvaria.BlipBlop.Data.ScriptableObjects;
 
 namespace Obvaria.BlipBlop.UI

@@ -10,7 +10,7 @@ using System;
 using System.Collections.Generic;
 using SollaVik;
 using SollaVik.Audio;
-using SollaVik.Audio.AudioMessages;
+using static SollaVik.Audio.AudioMessages;
 using SollaVik.UI.Buttons;
 using DG.Tweening;
 using UnityEngine;

@@ -1,15 +1,13 @@
 using System.Collections.Generic;
 using SollaVik.Audio;
-using SollaVik.Audio.AudioMessages;
+using static SollaVik.Audio.AudioMessages;
 using SollaVik.Localisation;
 using SollaVik.UI.Buttons;
-using SollaVik.UI.Events;
 using SollaVik.UI.Panels;
 using Obvaria.BlipBlop.BlipParticles;
 using Obvaria.BlipBlop.Data.ScriptableObjects;
 using Obvaria.BlipBlop.Managers;
 using Obvaria.BlipBlop.UI.Buttons;
-using Obvaria.BlipBlop.UtilityExtention;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

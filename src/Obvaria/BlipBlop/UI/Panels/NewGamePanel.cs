@@ -1,10 +1,8 @@
 using DG.Tweening;
 using SollaVik;
 using SollaVik.Audio;
-using SollaVik.Audio.AudioMessages;
-using SollaVik.TimelineSystem;
+using static SollaVik.Audio.AudioMessages;
 using SollaVik.UI;
-using Obvaria.BlipBlop.Gameplay;
 using Obvaria.BlipBlop.Managers;
 using Obvaria.BlipBlop.UI.Controls;
 using UnityEngine;

@@ -8,10 +8,10 @@ using Obvaria.BlipBlop.UI.Panels.LevelPrestigeInfo;
 using SollaVik;
 
 using SollaVik.Audio;
-using SollaVik.Audio.AudioMessages;
+using static SollaVik.Audio.AudioMessages;
 using SollaVik.Localisation;
 using SollaVik.UI.Buttons;
-using SollaVik.UI.UIMessages;
+using static SollaVik.UI.UIMessages;
 
 using Sirenix.OdinInspector;
 

@@ -6,6 +6,7 @@
 // After each command it prints the screen to standard output: the current panel's name, then
 // "NAME: text" for every text on screen. The game's debug output goes to standard error.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Obvaria.BlipBlop;
@@ -15,15 +16,16 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-static class Program
+/// <summary>
+/// Public, so the tests drive the game through the same taps and screen as a user.
+/// </summary>
+public static class Program
 {
     const float FRAME = 1f / 60f;
 
     static void Main()
     {
-        MainScene.Register();
-        SceneManager.LoadScene("Main");
-        Run(2f);
+        Start();
         PrintScreen();
 
         string line;
@@ -35,7 +37,7 @@ static class Program
             switch (words[0])
             {
                 case "quit": return;
-                case "click": Click(arg); break;
+                case "click": string why = Click(arg); if (why != null) Console.WriteLine(why); break;
                 case "wait":
                     if (float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds) && seconds >= 0) Run(seconds);
                     else Console.WriteLine("wait needs a number of seconds, e.g. wait 1.5");
@@ -49,12 +51,25 @@ static class Program
         }
     }
 
-    static void Run(float seconds)
+    /// <summary>
+    /// Loads scene "Main" and runs its first two seconds, in which the New Game intro plays.
+    /// </summary>
+    public static void Start()
+    {
+        MainScene.Register();
+        SceneManager.LoadScene("Main");
+        Run(2f);
+    }
+
+    public static void Run(float seconds)
     {
         for (int i = 0, n = Mathf.RoundToInt(seconds * 60f); i < n; i++) Engine.Step(FRAME);
     }
 
-    static void Click(string name)
+    /// <summary>
+    /// Taps the button named name; returns null, or one line saying why it could not.
+    /// </summary>
+    public static string Click(string name)
     {
         Button[] named = UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.gameObject.name == name).ToArray();
         Button button = named.FirstOrDefault(b => b.IsActive() && b.IsInteractable() && IsShown(b.gameObject));
@@ -63,10 +78,11 @@ static class Program
             // As in the engine, an exception in a click handler is logged and the game goes on.
             try { button.onClick.Invoke(); }
             catch (Exception e) { Debug.LogError(e); }
+            return null;
         }
-        else if (named.Length == 0) Console.WriteLine("no active button named '" + name + "'");
-        else if (!named.Any(b => IsShown(b.gameObject))) Console.WriteLine("'" + name + "' is not on screen");
-        else Console.WriteLine("'" + name + "' is not interactable now");
+        if (named.Length == 0) return "no active button named '" + name + "'";
+        if (!named.Any(b => IsShown(b.gameObject))) return "'" + name + "' is not on screen";
+        return "'" + name + "' is not interactable now";
     }
 
     /// <summary>
@@ -92,15 +108,24 @@ static class Program
 
     static void PrintScreen()
     {
+        foreach (string line in Screen()) Console.WriteLine(line);
+    }
+
+    /// <summary>
+    /// "== PANEL", then "NAME: text" for every text on screen.
+    /// </summary>
+    public static List<string> Screen()
+    {
         UIController ui = UIController.instance;
-        Console.WriteLine("== " + (ui != null && ui.currentPanel != null ? ui.currentPanel.gameObject.name : "(none)"));
+        List<string> lines = new List<string> { "== " + (ui != null && ui.currentPanel != null ? ui.currentPanel.gameObject.name : "(none)") };
         foreach (Graphic g in UnityEngine.Object.FindObjectsOfType<Graphic>())
         {
             string text = g is Text t ? t.text : g is TMP_Text tmp ? tmp.text : null;
             if (string.IsNullOrEmpty(text) || !g.enabled || g.color.a <= 0f || !IsShown(g.gameObject)) continue;
             // Rich-text tags are drawn, not shown, and a text on screen is printed on one line.
             text = Regex.Replace(text, "<[^>]*>", "").Replace("\n", " ");
-            Console.WriteLine(g.gameObject.name + ": " + text);
+            lines.Add(g.gameObject.name + ": " + text);
         }
+        return lines;
     }
 }

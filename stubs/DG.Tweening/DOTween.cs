@@ -10,14 +10,13 @@ namespace DG.Tweening
     public delegate void TweenCallback();
 
     public enum Ease { Unset, Linear, OutQuad, InOutQuart, OutExpo, OutElastic, INTERNAL_Custom }
-    public enum LoopType { Restart, Yoyo }
+    public enum LoopType { Restart }
 
     public class Tween
     {
         internal object target;
         internal float duration, delay, elapsed;
         internal int loops = 1, loopsDone;
-        internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
         internal AnimationCurve curve;
         internal bool autoKill = true, unscaled, started, completed, killed;
@@ -39,7 +38,7 @@ namespace DG.Tweening
         public void Complete()
         {
             if (killed || completed || !Begin()) return;
-            _apply(loopType == LoopType.Yoyo && loops > 0 && loops % 2 == 0 ? 0f : 1f);
+            _apply(1f);
             completed = true;
             onComplete?.Invoke();
             if (autoKill) Kill();
@@ -75,8 +74,7 @@ namespace DG.Tweening
                 if (duration <= 0f) { _apply(1f); return; }
                 elapsed -= duration;
             }
-            float t = elapsed / duration;
-            _apply(Eased(loopType == LoopType.Yoyo && loopsDone % 2 == 1 ? 1f - t : t));
+            _apply(Eased(elapsed / duration));
         }
 
         float Eased(float t)
@@ -135,18 +133,13 @@ namespace DG.Tweening
     public class TweenParams
     {
         internal int loops = 1;
-        internal LoopType loopType;
         internal bool autoKill = true;
         internal Ease ease = Ease.Unset;
         internal AnimationCurve curve;
         internal float delay;
 
-        public TweenParams SetLoops(int loops, LoopType? loopType = null)
-        {
-            this.loops = loops;
-            if (loopType.HasValue) this.loopType = loopType.Value;
-            return this;
-        }
+        /// Every loop restarts from the start value (Restart is the only loop type here).
+        public TweenParams SetLoops(int loops, LoopType? loopType = null) { this.loops = loops; return this; }
         public TweenParams SetAutoKill(bool autoKillOnCompletion = true) { autoKill = autoKillOnCompletion; return this; }
         public TweenParams SetEase(Ease ease) { this.ease = ease; return this; }
         public TweenParams SetEase(AnimationCurve animCurve) { ease = Ease.INTERNAL_Custom; curve = animCurve; return this; }
@@ -163,7 +156,7 @@ namespace DG.Tweening
 
         public static T SetAs<T>(this T t, TweenParams p) where T : Tween
         {
-            t.loops = p.loops; t.loopType = p.loopType; t.autoKill = p.autoKill;
+            t.loops = p.loops; t.autoKill = p.autoKill;
             if (p.ease != Ease.Unset) { t.ease = p.ease; t.curve = p.curve; }
             t.delay = p.delay;
             return t;

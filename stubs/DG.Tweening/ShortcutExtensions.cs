@@ -7,8 +7,8 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-    public enum PathType { Linear, CatmullRom }
-    public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
+    public enum PathType { Linear }
+    public enum PathMode { Full3D }
 
     public static class ShortcutExtensions
     {

@@ -8,14 +8,12 @@ using Num = System.Numerics.BigInteger;
 
 namespace ScottGarland
 {
-    public class BigInteger : IComparable<BigInteger>, IEquatable<BigInteger>
+    public class BigInteger : IEquatable<BigInteger>
     {
         private readonly Num _value;
 
-        public BigInteger() { }
         public BigInteger(long value) { _value = value; }
         public BigInteger(ulong value) { _value = value; }
-        public BigInteger(BigInteger value) { _value = value._value; }
 
         /// <summary>Parses decimal digits with an optional leading sign, e.g. "-1234".</summary>
         public BigInteger(string digits)
@@ -28,18 +26,12 @@ namespace ScottGarland
         public static implicit operator BigInteger(int value) => new BigInteger((long)value);
         public static implicit operator BigInteger(long value) => new BigInteger(value);
         public static implicit operator BigInteger(ulong value) => new BigInteger(value);
-        public static explicit operator int(BigInteger value) => (int)value._value;
-        public static explicit operator long(BigInteger value) => (long)value._value;
-        public static explicit operator double(BigInteger value) => (double)value._value;
 
         public static BigInteger operator +(BigInteger a, BigInteger b) => new BigInteger(a._value + b._value);
         public static BigInteger operator -(BigInteger a, BigInteger b) => new BigInteger(a._value - b._value);
-        public static BigInteger operator -(BigInteger a) => new BigInteger(-a._value);
         public static BigInteger operator *(BigInteger a, BigInteger b) => new BigInteger(a._value * b._value);
         public static BigInteger operator /(BigInteger a, BigInteger b) => new BigInteger(a._value / b._value);
         public static BigInteger operator %(BigInteger a, BigInteger b) => new BigInteger(a._value % b._value);
-        public static BigInteger operator ++(BigInteger a) => new BigInteger(a._value + 1);
-        public static BigInteger operator --(BigInteger a) => new BigInteger(a._value - 1);
 
         public static bool operator ==(BigInteger a, BigInteger b) =>
             ReferenceEquals(a, b) || (!(a is null) && !(b is null) && a._value == b._value);
@@ -55,9 +47,6 @@ namespace ScottGarland
         /// <summary>This number raised to exp.</summary>
         public BigInteger Pow(BigInteger exp) => Pow(this, exp);
 
-        public static BigInteger Abs(BigInteger value) => new BigInteger(Num.Abs(value._value));
-
-        public int CompareTo(BigInteger other) => _value.CompareTo(other._value);
         public bool Equals(BigInteger other) => this == other;
         public override bool Equals(object obj) => obj is BigInteger other && this == other;
         public override int GetHashCode() => _value.GetHashCode();

@@ -13,7 +13,6 @@ namespace UnityEngine
 
         internal readonly List<Component> components = new List<Component>();
         internal bool _activeSelf = true, kept;
-        readonly bool _asset;
 
         public int layer;
         public string tag = "Untagged";
@@ -29,7 +28,6 @@ namespace UnityEngine
         internal GameObject(string name, bool asset)
         {
             this.name = name;
-            _asset = asset;
             components.Add(new RectTransform { _go = this });
             if (!asset) s_all.Add(this);
         }

@@ -58,7 +58,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, List<Component> pairs)
         {
-            var go = new GameObject(src._name, true) { layer = src.layer, tag = src.tag };
+            var go = new GameObject(src._name, false) { layer = src.layer, tag = src.tag };
             go._activeSelf = src._activeSelf;
             map[src] = go;
             map[src.transform] = go.transform;

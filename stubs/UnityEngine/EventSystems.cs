@@ -1,6 +1,7 @@
 // Stand-in for the engine's event system (UnityEngine.EventSystems): EventSystem.current and a
 // RaycastAll that hits every active UI object whose rect (centre = transform.position, size =
-// sizeDelta) holds the screen point, top-most (latest created) first; EventTrigger entries.
+// sizeDelta) holds the screen point, on an enabled nearest Canvas if any, top-most (latest
+// created) first; EventTrigger entries.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -42,7 +43,8 @@ namespace UnityEngine.EventSystems
                 Vector3 p = rt.position;
                 if (Math.Abs(eventData.position.x - p.x) > rt.sizeDelta.x / 2 ||
                     Math.Abs(eventData.position.y - p.y) > rt.sizeDelta.y / 2) continue;
-                if (!Canvas.ParentsAllow(rt, true)) continue;
+                var canvas = go.GetComponentInParent<Canvas>();
+                if (canvas != null && !canvas.enabled) continue;
                 hits.Add(go);
             }
             hits.Reverse();
@@ -68,11 +70,7 @@ namespace UnityEngine.EventSystems
         public float distance;
     }
 
-    public enum EventTriggerType
-    {
-        PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll,
-        UpdateSelected, Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel
-    }
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
 
     public class EventTrigger : MonoBehaviour
     {

@@ -89,7 +89,6 @@ namespace UnityEngine
     public class AnimationCurve
     {
         public Keyframe[] keys { get; set; }
-        public int length => keys.Length;
 
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
 

@@ -15,15 +15,9 @@ namespace UnityEngine.Playables
         public double time { get; set; }
         public PlayState state { get; private set; }
 
-        public event Action<PlayableDirector> played;
         public event Action<PlayableDirector> stopped;
 
-        public void Play()
-        {
-            if (state == PlayState.Playing) return;
-            state = PlayState.Playing;
-            played?.Invoke(this);
-        }
+        public void Play() => state = PlayState.Playing;
 
         public void Stop()
         {

@@ -9,13 +9,7 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
 {
-    public interface IUserProfile
-    {
-        string userName { get; }
-        string id { get; }
-    }
-
-    public interface ILocalUser : IUserProfile
+    public interface ILocalUser
     {
         void Authenticate(Action<bool> callback);
         bool authenticated { get; }
@@ -41,8 +35,6 @@ namespace UnityEngine
     {
         class LocalUser : ILocalUser
         {
-            public string userName => "Local User";
-            public string id => "0";
             public bool authenticated { get; private set; }
             public void Authenticate(Action<bool> callback) { authenticated = true; callback?.Invoke(true); }
         }

@@ -1,6 +1,6 @@
 // Stand-in for the engine's UI (UnityEngine Canvas/CanvasGroup and UnityEngine.UI): graphics keep
-// their colour, texts their text, images their sprite; a Button invokes onClick when clicked while
-// active and interactable. Nothing is drawn and no layout is computed.
+// their colour, texts their text, images their sprite and fill; a Button holds its onClick event and
+// interactable flag. Nothing is drawn and no layout is computed.
 using System;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -10,27 +10,11 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public static void ForceUpdateCanvases() { }
-
-        /// For raycasts: false when a disabled Canvas or a CanvasGroup that blocks raycasts is on t
-        /// or above it. Otherwise: false when a CanvasGroup there is not interactable.
-        internal static bool ParentsAllow(Transform t, bool raycast)
-        {
-            for (; t != null; t = t.parent)
-            {
-                var c = t.GetComponent<Canvas>();
-                if (raycast && c != null && !c.enabled) return false;
-                var g = t.GetComponent<CanvasGroup>();
-                if (g != null && !(raycast ? g.blocksRaycasts : g.interactable)) return false;
-            }
-            return true;
-        }
     }
 
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
@@ -61,7 +45,7 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public virtual bool IsInteractable() => interactable && Canvas.ParentsAllow(transform, false);
+        public virtual bool IsInteractable() => interactable;
     }
 
     public class Button : Selectable
@@ -69,12 +53,6 @@ namespace UnityEngine.UI
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-        /// What the event system calls on a tap that hits this button.
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable()) onClick.Invoke();
-        }
     }
 
     public static class LayoutRebuilder

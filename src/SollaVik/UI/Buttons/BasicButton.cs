@@ -82,7 +82,8 @@ namespace SollaVik.UI.Buttons
 		/// </summary>
 		protected virtual void OnClickHandler()
 		{
-			_animTarget.DOKill();
+			// Completing a running press first raises its click, so a quick second tap loses none.
+			_animTarget.DOKill( true );
 			_animTarget.localScale = _orgTargetScale * 0.9f;
 			_animTarget.DOScale( _orgTargetScale, 0.2f )
 				.SetEase( Ease.OutElastic )

@@ -234,6 +234,7 @@ namespace Obvaria.BlipBlop.UI.Panels.Blip
             {
                 prestigeButtonActive = false;
                 _prestigeUpgrade.SetActive(false);
+                _levelIndicatorObj.SetActive(true);
                 if (SaveManager.saveData.prestigeRank >= 1)
                 {
                     _prestigeUnlocked.SetActive(true);
@@ -252,6 +253,11 @@ namespace Obvaria.BlipBlop.UI.Panels.Blip
             if (msg.panel is LevelReachedPanel)
             {
                 gameObject.SetActive(true);
+            }
+            // Closing the info panel with its own close button leaves the widget closed too.
+            else if (msg.panel is LevelPrestigeInfoPanel)
+            {
+                _isOpen = false;
             }
         }
 

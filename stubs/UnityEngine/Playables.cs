@@ -1,7 +1,7 @@
 // Stand-in for the engine's timeline player (UnityEngine.Playables): a PlayableDirector has no
 // tracks; Play runs it from `time` for its `duration` in scaled frame time, then it stops, `time`
-// returns to 0 and `stopped` is raised. Stop (also on disable) ends a running one at once the same
-// way; on an idle director it does nothing. Play while playing changes nothing.
+// returns to 0 and `stopped` is raised. Stop ends a running one at once the same way; on an idle
+// director it does nothing. Disabling it ends it without raising `stopped`. Play while playing changes nothing.
 using System;
 
 namespace UnityEngine.Playables
@@ -34,6 +34,10 @@ namespace UnityEngine.Playables
             if (time >= duration) Stop();
         }
 
-        void OnDisable() => Stop();
+        void OnDisable()
+        {
+            state = PlayState.Paused;
+            time = 0;
+        }
     }
 }

@@ -96,12 +96,12 @@ namespace Obvaria.BlipBlop.Data.ScriptableObjects
             _tempData.msBetweenUpdates = 1000f / _tempData.clicksPerSecond;
             _tempData.index = index;
 
-            // Below 100, float Pow is cast to int. From 100 upward, BigIntegerPow is used so large
+            // Below 100, float Pow is cast to long. From 100 upward, BigIntegerPow is used so large
             // costs are not limited by that cast.
             if (index <= 1)
                 _tempData.cost = startCost;
             else if (index < 100)
-                _tempData.cost = (int)(Mathf.Pow(costMultiplier, (float)index) * startCost);
+                _tempData.cost = (long)(Mathf.Pow(costMultiplier, (float)index) * startCost);
             else
                 _tempData.cost = NumberUtils.BigIntegerPow(costMultiplier, index) * startCost;
             // Keeps two significant digits, as with the other upgrade costs.

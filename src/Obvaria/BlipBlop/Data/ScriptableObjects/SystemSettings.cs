@@ -187,8 +187,7 @@ namespace Obvaria.BlipBlop.Data.ScriptableObjects
             
             if (value <= _singlefoldMax)
             {
-                // Without startValue the sequence is zero-based, so 1 maps to index 0.
-                index += value + (startValue == -1 ? -1 : 0);
+                index += value;
             }
             else if (value <= _fivefoldMax)
             {
@@ -198,6 +197,9 @@ namespace Obvaria.BlipBlop.Data.ScriptableObjects
             {
                 index += _fivefoldIndexCount + Mathf.RoundToInt((value - _fivefoldMax) / 10f);
             }
+
+            // Without startValue the sequence is zero-based, so 1 maps to index 0.
+            if (startValue == -1) index -= 1;
 
             if (startValue != -1)
             {

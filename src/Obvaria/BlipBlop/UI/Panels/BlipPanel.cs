@@ -16,6 +16,7 @@ namespace Obvaria.BlipBlop.UI.Panels
         [SerializeField] private TextMeshProUGUI _txtNumBlops;
         [SerializeField] private BlipButton _blipButton;
         [SerializeField] private ActivatePrestigeLevelPanel _activatePrestigeLevelPanel;
+        [SerializeField] private BonusTextController _bonusTextController;
 
         public override void Initialise()
         {
@@ -29,7 +30,7 @@ namespace Obvaria.BlipBlop.UI.Panels
 
         /// <summary>
         /// The game starts once the panel has shown, after the loaded values were announced, and
-        /// only then can the prestige-level widget be tapped.
+        /// only then can the prestige-level widget be tapped. The bonus texts show the loaded bonuses.
         /// </summary>
         protected override void OnShowComplete()
         {
@@ -37,6 +38,7 @@ namespace Obvaria.BlipBlop.UI.Panels
 
             _blipButton.gameStarted = true;
             _activatePrestigeLevelPanel.SetEnabled(true);
+            _bonusTextController.UpdateText();
         }
 
         private void OnNumBlopsChanged(NNumBlopsChanged msg)

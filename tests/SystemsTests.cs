@@ -82,10 +82,10 @@ namespace Game.Tests
             string lang = Environment.GetEnvironmentVariable("LANG");
             Environment.SetEnvironmentVariable("LANG", "de_AT.UTF-8");
             ForgetLocalisation();
-            LocalisationManager.Initialise();
+            try { LocalisationManager.Initialise(); }
+            finally { Environment.SetEnvironmentVariable("LANG", lang); }
             string picked = LocalisationManager.currentLang;
             bool loaded = LocalisationManager.hasLoaded;
-            Environment.SetEnvironmentVariable("LANG", lang);
             LocalisationManager.LoadNewLanguage("en-US");
             Assert.Equal("de-DE", picked);
             Assert.False(loaded);
@@ -172,7 +172,7 @@ namespace Game.Tests
             Messenger.AddListener<Ping>(m => log.Add("scene " + m.value));
             Messenger.AddMutator<Ping>(m => m.value *= 10);
             Messenger.AddMutator<Ping>(m => m.value += 1);
-            Messenger.Dispatch(new Ping { value = 2 });
+            Messenger.Dispatch(new Ping { value = 2 }); // (2 + 1) * 10: the mutator added last runs first
             Messenger.Dispatch(new Pong { value = 5 }); // keyed by the exact type: no one hears it
             Assert.Equal(new[] { "scene 30", "persistent 30" }, log);
         }

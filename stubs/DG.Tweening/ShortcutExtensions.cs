@@ -85,7 +85,7 @@ namespace DG.Tweening
             DOTween.ForTarget(target, t => t.Kill(complete));
 
         /// Completes the running tweens of this exact target. Returns how many.
-        public static int DOComplete(this Component target, bool withCallbacks = false) =>
+        public static int DOComplete(this Component target) =>
             DOTween.ForTarget(target, t => t.Complete());
     }
 }

@@ -76,9 +76,6 @@ namespace SimpleJSON
             ReferenceEquals(this, obj) || (obj is JSONNode n && JToken.DeepEquals(token, n.token));
 
         public override int GetHashCode() => token == null ? 0 : token.GetHashCode();
-
-        /// <summary>The node as compact JSON text.</summary>
-        public override string ToString() => token == null ? string.Empty : token.ToString(Formatting.None);
     }
 
     public class JSONArray : JSONNode

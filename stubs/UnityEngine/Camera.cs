@@ -67,7 +67,7 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
+        public Vector3 point { get; }
     }
 
     public static class Physics

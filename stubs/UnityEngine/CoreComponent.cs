@@ -1,6 +1,6 @@
 // Stand-in for the engine's component model (UnityEngine): Component, Behaviour (enabled, messages),
 // MonoBehaviour (coroutines), ScriptableObject, and Transform/RectTransform as plain stored values
-// (no hierarchy maths: position and localPosition are one value) with parents and children.
+// (no hierarchy maths) with parents and children.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,23 +13,11 @@ namespace UnityEngine
 
         public GameObject gameObject => _go;
         public Transform transform => _go.transform;
-        public string tag { get => _go.tag; set => _go.tag = value; }
         public bool CompareTag(string tag) => _go.tag == tag;
 
         public T GetComponent<T>() => _go.GetComponent<T>();
-        public Component GetComponent(Type type) => _go.GetComponent(type);
-        public T[] GetComponents<T>() => _go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => _go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => _go.GetComponentInParent<T>();
-
-        internal override void DestroyNow()
-        {
-            if (destroyed) return;
-            if (this is Transform) { Debug.LogError("Destroying the Transform of '" + name + "' is not allowed; destroy its GameObject."); return; }
-            Kill();
-            Engine.RemoveRef(_go.components, this);
-        }
 
         /// <summary>OnDisable and OnDestroy (only to a behaviour that woke), then marked destroyed.</summary>
         internal void Kill()
@@ -103,8 +91,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = this };
-            c.stack.Add(routine);
+            var c = new Coroutine { owner = this, routine = routine };
             (routines ??= new List<Coroutine>()).Add(c);
             Engine.coroutines.Add(c);
             Engine.Advance(c);
@@ -114,13 +101,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null && routine.owner == this) routine.Finish();
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            if (routines == null) return;
-            foreach (Coroutine c in routines.ToArray())
-                if (c.stack.Count > 0 && c.stack[0] == routine) c.Finish();
         }
 
         public void StopAllCoroutines()
@@ -144,30 +124,17 @@ namespace UnityEngine
             Engine.Send(so, m.onEnable);
             return so;
         }
-
-        internal override void DestroyNow()
-        {
-            if (destroyed) return;
-            Messages m = Messages.Of(GetType());
-            Engine.Send(this, m.onDisable);
-            Engine.Send(this, m.onDestroy);
-            destroyed = true;
-        }
     }
 
     public class Transform : Component
     {
         internal Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
-        Vector3 _position;
 
-        public Vector3 position { get => _position; set => _position = value; }
-        public Vector3 localPosition { get => _position; set => _position = value; }
+        public Vector3 position { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent { get => _parent; set => SetParent(value); }
-        public int childCount => _children.Count;
-        public Transform GetChild(int index) => _children[index];
+        public Transform parent => _parent;
 
         public void SetParent(Transform parent) => SetParent(parent, true);
 
@@ -189,7 +156,7 @@ namespace UnityEngine
 
         internal virtual void CopyValues(Transform t)
         {
-            _position = t._position;
+            position = t.position;
             localScale = t.localScale;
         }
     }

@@ -17,7 +17,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
         public GameObject(string name, params Type[] components) : this(name, false)
         {
@@ -41,7 +40,6 @@ namespace UnityEngine
 
         internal static void Compact() => s_all.RemoveAll(g => g.destroyed);
 
-        public GameObject gameObject => this;
         public Transform transform => (Transform)components[0];
         public bool activeSelf => _activeSelf;
 
@@ -55,8 +53,6 @@ namespace UnityEngine
                 return true;
             }
         }
-
-        public bool CompareTag(string tag) => this.tag == tag;
 
         public void SetActive(bool value)
         {
@@ -114,14 +110,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            var found = new List<T>();
-            foreach (Component c in components)
-                if (c is T t && !c.destroyed) found.Add(t);
-            return found.ToArray();
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             T[] all = GetComponentsInChildren<T>(includeInactive);
@@ -154,8 +142,8 @@ namespace UnityEngine
             return default;
         }
 
-        /// <summary>OnDisable, then OnDestroy (to what had woken), for the whole tree; then detached.</summary>
-        internal override void DestroyNow()
+        /// <summary>OnDisable, then OnDestroy (to what had woken), for the whole tree of a root.</summary>
+        internal void DestroyNow()
         {
             if (destroyed) return;
             var tree = new List<GameObject>();
@@ -168,7 +156,6 @@ namespace UnityEngine
                 foreach (Component c in go.components.ToArray()) c.Kill();
                 go.destroyed = true;
             }
-            transform.Link(null);
         }
 
         static void Gather(GameObject go, List<GameObject> tree)

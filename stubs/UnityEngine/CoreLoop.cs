@@ -1,5 +1,5 @@
 // Stand-in for the engine's player loop (UnityEngine): messages sent by name through reflection, the
-// frame order (Start, Update, coroutines, tweens, LateUpdate, end-of-frame coroutines, destroys),
+// frame order (Start, Update, coroutines, tweens, LateUpdate, end-of-frame coroutines),
 // coroutines and their yield instructions, Time and Application. Engine is the stand-in's own API:
 // the player and the tests drive the frames with Engine.Step.
 using System;
@@ -14,13 +14,12 @@ namespace UnityEngine
         internal static bool inStep;
         internal static readonly List<Behaviour> updaters = new List<Behaviour>(), lateUpdaters = new List<Behaviour>(), starters = new List<Behaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<Object> pendingDestroys = new List<Object>();
         static Behaviour[] s_buf = new Behaviour[64];
         static Coroutine[] s_cbuf = new Coroutine[16];
 
         /// <summary>One frame: Time advances; pending Starts; Updates; coroutines waiting on null,
-        /// WaitForSeconds, WaitForSecondsRealtime or another coroutine; tweens; LateUpdates; coroutines
-        /// waiting on WaitForEndOfFrame; touches cleared; pending destroys; a scene load asked for.</summary>
+        /// WaitForSeconds or WaitForSecondsRealtime; tweens; LateUpdates; coroutines waiting on
+        /// WaitForEndOfFrame; touches cleared; a scene load asked for.</summary>
         public static void Step(float deltaTime = 1f / 60f)
         {
             if (inStep) throw new InvalidOperationException("Engine.Step called inside a frame");
@@ -36,16 +35,6 @@ namespace UnityEngine
                 RunList(lateUpdaters, true);
                 RunCoroutines(true);
                 Input.s_touches = Array.Empty<Touch>();
-                if (pendingDestroys.Count > 0)
-                {
-                    while (pendingDestroys.Count > 0)
-                    {
-                        Object[] batch = pendingDestroys.ToArray();
-                        pendingDestroys.Clear();
-                        foreach (Object o in batch) o.DestroyNow();
-                    }
-                    GameObject.Compact();
-                }
             }
             finally { inStep = false; }
             SceneManagement.SceneManager.LoadPending();
@@ -58,7 +47,6 @@ namespace UnityEngine
             inStep = false;
             SceneManagement.SceneManager.s_pending = null;
             GameObject.DestroyScene(true);
-            pendingDestroys.Clear();
             updaters.Clear();
             lateUpdaters.Clear();
             starters.Clear();
@@ -106,11 +94,11 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a message; an exception is logged and the frame goes on, as in the engine.</summary>
-        internal static object Send(object target, MethodInfo method, params object[] args)
+        internal static void Send(object target, MethodInfo method, params object[] args)
         {
-            if (method == null) return null;
-            try { return method.Invoke(target, args); }
-            catch (TargetInvocationException e) { Debug.LogError(e.InnerException ?? e); return null; }
+            if (method == null) return;
+            try { method.Invoke(target, args); }
+            catch (TargetInvocationException e) { Debug.LogError(e.InnerException ?? e); }
         }
 
         static void RunStarts()
@@ -124,7 +112,7 @@ namespace UnityEngine
                     b.queued = false;
                     if (!b.live || b.started) continue;
                     b.started = true;
-                    if (Send(b, b.M.start) is IEnumerator routine && b is MonoBehaviour mb) mb.StartCoroutine(routine);
+                    Send(b, b.M.start);
                 }
             }
         }
@@ -156,26 +144,15 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
-        /// <summary>Runs the coroutine to its next yield; a yielded IEnumerator runs nested at once.</summary>
+        /// <summary>Runs the coroutine to its next yield.</summary>
         internal static void Advance(Coroutine c)
         {
-            while (!c.done)
-            {
-                IEnumerator top = c.stack[c.stack.Count - 1];
-                bool more;
-                try { more = top.MoveNext(); }
-                catch (Exception e) { Debug.LogError(e); c.Finish(); return; }
-                if (c.done) return;
-                if (!more)
-                {
-                    c.stack.RemoveAt(c.stack.Count - 1);
-                    if (c.stack.Count == 0) c.Finish();
-                    continue;
-                }
-                if (top.Current is IEnumerator nested) { c.stack.Add(nested); continue; }
-                c.Wait(top.Current);
-                return;
-            }
+            bool more;
+            try { more = c.routine.MoveNext(); }
+            catch (Exception e) { Debug.LogError(e); c.Finish(); return; }
+            if (c.done) return;
+            if (more) c.Wait(c.routine.Current);
+            else c.Finish();
         }
     }
 
@@ -211,12 +188,10 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction { }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
-        internal readonly List<IEnumerator> stack = new List<IEnumerator>(1);
+        internal IEnumerator routine;
         internal object wait;
         internal double until;
         internal int frame;
@@ -241,7 +216,6 @@ namespace UnityEngine
             {
                 WaitForSeconds _ => Time.s_time >= until,
                 WaitForSecondsRealtime _ => Time.s_unscaled >= until,
-                Coroutine k => k.done,
                 _ => true,
             };
         }
@@ -254,20 +228,20 @@ namespace UnityEngine
     }
 
     /// <summary>Waits in scaled time.</summary>
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
     /// <summary>Waits in unscaled time.</summary>
-    public class WaitForSecondsRealtime : YieldInstruction
+    public class WaitForSecondsRealtime
     {
         public float waitTime { get; set; }
         public WaitForSecondsRealtime(float time) { waitTime = time; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
     /// <summary>Frame time as Engine.Step advances it (no wall clock).</summary>
     public static class Time
@@ -276,9 +250,7 @@ namespace UnityEngine
 
         public static float time => (float)s_time;
         public static float deltaTime { get; private set; }
-        public static float unscaledTime => (float)s_unscaled;
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => (float)s_unscaled;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
 

@@ -1,6 +1,6 @@
-// Stand-in for the engine's base Object (UnityEngine): names, instance ids, Instantiate (a copy of a
-// GameObject tree whose references to the original's own parts point at the copy's), Destroy,
-// DontDestroyOnLoad, FindObject(s)OfType, and a destroyed object comparing equal to null.
+// Stand-in for the engine's base Object (UnityEngine): names, Instantiate (a copy of a GameObject
+// tree whose references to the original's own parts point at the copy's), DontDestroyOnLoad,
+// FindObject(s)OfType, and a destroyed object comparing equal to null.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,7 +14,7 @@ namespace UnityEngine
         static int s_nextId;
         readonly int _id = ++s_nextId;
         internal string _name = "";
-        internal bool destroyed, pendingDestroy;
+        internal bool destroyed;
 
         public string name
         {
@@ -22,17 +22,12 @@ namespace UnityEngine
             set { if (this is Component c) c.gameObject._name = value; else _name = value; }
         }
 
-        public int GetInstanceID() => _id;
-
         internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
         public static bool operator ==(Object a, Object b) => IsNull(a) || IsNull(b) ? IsNull(a) && IsNull(b) : ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsNull(o);
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
         public override int GetHashCode() => _id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
-
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
 
         /// <summary>Copies the GameObject tree (with every component) of a GameObject or component;
         /// the copy's root is named "NAME(Clone)"; Awake/OnEnable run if it is active.</summary>
@@ -76,16 +71,6 @@ namespace UnityEngine
                 CloneTree(child.gameObject, map, pairs).transform.Link(go.transform);
             return go;
         }
-
-        /// <summary>At the end of the current frame inside Engine.Step, else at once.</summary>
-        public static void Destroy(Object obj)
-        {
-            if (IsNull(obj) || obj.pendingDestroy) return;
-            if (Engine.inStep) { obj.pendingDestroy = true; Engine.pendingDestroys.Add(obj); }
-            else { obj.DestroyNow(); GameObject.Compact(); }
-        }
-
-        internal virtual void DestroyNow() { destroyed = true; }
 
         /// <summary>Keeps a root object (and its tree) across SceneManager.LoadScene.</summary>
         public static void DontDestroyOnLoad(Object target)

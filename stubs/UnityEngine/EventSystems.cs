@@ -70,7 +70,7 @@ namespace UnityEngine.EventSystems
         public float distance;
     }
 
-    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+    public enum EventTriggerType { PointerDown, PointerUp, PointerClick }
 
     public class EventTrigger : MonoBehaviour
     {

@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended }
 
     public struct Touch
     {
@@ -32,10 +32,7 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.value;
         public static implicit operator LayerMask(int value) => new LayerMask { value = value };
 
-        /// <summary>The engine's built-in layers; -1 for any other name.</summary>
-        public static int NameToLayer(string layerName) => layerName switch
-        {
-            "Default" => 0, "TransparentFX" => 1, "Ignore Raycast" => 2, "Water" => 4, "UI" => 5, _ => -1,
-        };
+        /// <summary>The engine's built-in UI layer; -1 for any other name.</summary>
+        public static int NameToLayer(string layerName) => layerName == "UI" ? 5 : -1;
     }
 }

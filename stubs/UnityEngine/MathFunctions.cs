@@ -7,25 +7,15 @@ namespace UnityEngine
 {
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-        public const float Infinity = float.PositiveInfinity;
         public const float Epsilon = float.Epsilon;
 
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-        public static float Log(float f) => (float)Math.Log(f);
         public static float Log(float f, float p) => (float)Math.Log(f, p);
-        public static float Abs(float f) => Math.Abs(f);
-        public static int Abs(int i) => Math.Abs(i);
-        public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
-        public static float Max(float a, float b) => a > b ? a : b;
-        public static int Max(int a, int b) => a > b ? a : b;
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
         public static int FloorToInt(float f) => (int)Math.Floor(f);
-        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
@@ -111,7 +101,7 @@ namespace UnityEngine
 
     public enum SystemLanguage
     {
-        Arabic, Chinese, Czech, Dutch, English, French, German, Hungarian, Italian, Japanese, Korean,
+        Arabic, Chinese, Czech, Dutch, French, German, Hungarian, Italian, Japanese, Korean,
         Norwegian, Polish, Portuguese, Russian, Spanish, Turkish, ChineseSimplified, ChineseTraditional, Unknown
     }
 }

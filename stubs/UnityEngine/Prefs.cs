@@ -37,8 +37,8 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => Data.ContainsKey(key);
 
-        public static string GetString(string key, string defaultValue = "") =>
-            Data[key] is JValue v && v.Type == JTokenType.String ? (string)v : defaultValue;
+        public static string GetString(string key) =>
+            Data[key] is JValue v && v.Type == JTokenType.String ? (string)v : "";
 
         public static void SetString(string key, string value)
         {
@@ -49,12 +49,6 @@ namespace UnityEngine
         public static void DeleteKey(string key)
         {
             if (Data.Remove(key)) Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Data.RemoveAll();
-            Save();
         }
 
         public static void Save()
@@ -73,8 +67,7 @@ namespace UnityEngine
             ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
         };
 
-        public static string ToJson(object obj, bool prettyPrint = false) =>
-            JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_settings);
+        public static string ToJson(object obj) => JsonConvert.SerializeObject(obj, Formatting.None, s_settings);
 
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, s_settings);
 

@@ -59,7 +59,7 @@ namespace UnityEngine
         }
     }
 
-    public class ResourceRequest : YieldInstruction
+    public class ResourceRequest
     {
         internal string path;
         internal Type type;
@@ -70,7 +70,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; }
-        public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text; }
     }
 

@@ -24,7 +24,6 @@ namespace UnityEngine.SocialPlatforms
 
     public interface IScore
     {
-        string leaderboardID { get; }
         long value { get; }
     }
 }

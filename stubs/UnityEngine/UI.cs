@@ -23,21 +23,19 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
+        public bool raycastTarget { get; } = true;
         public RectTransform rectTransform => transform as RectTransform;
     }
 
-    public class MaskableGraphic : Graphic { }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
     }
 
-    public class RawImage : MaskableGraphic { }
+    public class RawImage : Graphic { }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public virtual string text { get; set; } = "";
     }
@@ -52,7 +50,7 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
 
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
 
     public static class LayoutRebuilder

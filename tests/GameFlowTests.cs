@@ -113,6 +113,11 @@ namespace Game.Tests
             Wait(2f);
             Assert.Equal("BlipPanel", Panel);
             Assert.Null(Shown("LevelCounter"));
+
+            // After a close by its button, one tap opens it again.
+            Tap("PrestigeLevel");
+            Wait(2f);
+            Assert.Equal("LevelPrestigeInfoPanel", Panel);
         }
 
         [Fact]

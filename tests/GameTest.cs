@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -25,6 +26,8 @@ namespace Game.Tests
         protected GameTest()
         {
             Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", _prefsFile);
+            // Numbers are formatted with the current culture; the expected texts use ".".
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             Engine.Reset();
             ResetStatics(typeof(Messenger));
             ResetStatics(typeof(GameCenter));

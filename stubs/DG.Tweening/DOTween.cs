@@ -106,11 +106,16 @@ namespace DG.Tweening
             return t;
         }
 
-        /// Advances every running tween; independent-update tweens take the unscaled delta.
+        /// Advances every running tween; independent-update tweens take the unscaled delta. An
+        /// exception in a callback is logged and the tween is killed, as the library does.
         internal static void Step(float scaledDelta, float unscaledDelta)
         {
             foreach (var t in tweens.ToArray())
-                if (!t.killed) t.Update(t.unscaled ? unscaledDelta : scaledDelta);
+            {
+                if (t.killed) continue;
+                try { t.Update(t.unscaled ? unscaledDelta : scaledDelta); }
+                catch (Exception e) { Debug.LogError(e); t.Kill(); }
+            }
         }
 
         /// Kills every tween.

@@ -78,6 +78,7 @@ namespace Game.Tests
             Wait(2f);
             Assert.Equal("BlipPanel", Panel);
             Assert.Equal("Tap to blip", Shown("Blip"));
+            Tap("Blip");
             // The level widget, hidden at level 1, shows once the panel has hidden.
             Assert.Equal("LEVEL 2", Shown("LevelText"));
             // The star flies from the panel to the level widget as the panel hides.
@@ -106,6 +107,7 @@ namespace Game.Tests
             Wait(2f);
             Assert.Equal("BlipPanel", Panel);
             Assert.Equal("Tap to blip", Shown("Blip"));
+            Tap("Blip");
 
             Tap("PrestigeLevel");
             Wait(2f);
@@ -184,6 +186,8 @@ namespace Game.Tests
             Assert.Equal("4", Shown("NextMultiplier"));
             Assert.Equal("100", Shown("MultiplierCost"));
             Assert.Contains("SFX/Purchase", sounds);
+            // The upgrade flight has started and fired its tumbler.
+            Assert.Equal("FireShopTumbler", System.Array.Find(Object.FindObjectsOfType<Animator>(), a => a.name == "Tumbler").LastTrigger);
         }
 
         [Fact]

@@ -35,18 +35,19 @@ namespace Game.Tests
         [Fact]
         public void TimeAwayIsCreditedIntoTheVaultUpToItsSize()
         {
-            // 100 s at 0.5 clicks a second of multiplier 3: floor(100 / 2) * 3 = 150 (101 s give the same).
-            WriteSave(s => { s.hasPressedNewGame = true; s.autoBlipClicksPerSecond = 0.5f; s.multiplier = 3; s.storageVaultSize = 1000; s.storageVaultNumBlops = 90; });
-            AgeSave(100);
+            // 105 s at 0.1 clicks a second of multiplier 3: floor(105 / 10) * 3 = 30 (up to 109 s give
+            // the same, so a slow start does not change it).
+            WriteSave(s => { s.hasPressedNewGame = true; s.autoBlipClicksPerSecond = 0.1f; s.multiplier = 3; s.storageVaultSize = 1000; s.storageVaultNumBlops = 90; });
+            AgeSave(105);
             StartGame();
-            Assert.Equal("240", Save.storageVaultNumBlops.ToString());
+            Assert.Equal("120", Save.storageVaultNumBlops.ToString());
 
             Engine.Reset();
-            WriteSave(s => { s.storageVaultSize = 200; s.storageVaultNumBlops = 90; });
-            AgeSave(100);
+            WriteSave(s => { s.storageVaultSize = 100; s.storageVaultNumBlops = 90; });
+            AgeSave(105);
             StartGame();
-            Assert.Equal("200", Save.storageVaultNumBlops.ToString());
-            Assert.Equal("200 / 200", Shown("Vault"));
+            Assert.Equal("100", Save.storageVaultNumBlops.ToString());
+            Assert.Equal("100 / 100", Shown("Vault"));
 
             // A save without a timestamp is not credited.
             Engine.Reset();
@@ -104,6 +105,25 @@ namespace Game.Tests
             Tap("Close");
             Wait(1.5f);
             Assert.Equal("LevelReachedPanel", Panel);
+        }
+
+        [Fact]
+        public void LevelHundredShowsTheMaxLevelPanelAndUnlocksPrestige()
+        {
+            // Level 100 needs 20 * 1.1^98, about 227000 blops: one blip of a million passes it.
+            WriteSave(s => { s.hasPressedNewGame = true; s.levelRank = 99; s.multiplier = 1000000; });
+            StartGame();
+            List<string> sounds = GameFlowTests.PlayedSounds();
+            Tap("Blip");
+            Wait(2f);
+            Assert.Equal(100, Save.levelRank);
+            Assert.Equal("LevelReachedPanel", Panel);
+            Assert.Equal("Max level!", Shown("Title"));
+            Assert.Contains("SFX/PrestigeUnlock", sounds);
+
+            Tap("Close");
+            Wait(1.5f);
+            Assert.Equal("BlipPanel", Panel);
         }
 
         [Fact]

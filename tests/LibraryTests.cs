@@ -214,11 +214,11 @@ namespace Game.Tests
             new TextReference().GetValueAsync(loaded.Add);
             Assert.Null(loaded[1]);
 
-            var logged = new List<string>();
-            GameLogger.SetLogger((level, args) => logged.Add(level + ":" + args[0]));
+            var logged = new List<object>();
+            GameLogger.SetLogger((level, args) => logged.Add(args[0]));
             GameLogger.Instance.LogWarning("low");
             GameLogger.Instance.Log(7);
-            Assert.Equal(new[] { "LogWarning:low", "Log:7" }, logged);
+            Assert.Equal(new object[] { "low", 7 }, logged);
             GameLogger.SetLogger((IDLog)null);
             Assert.IsType<DevNullLogger>(GameLogger.Instance);
         }

@@ -116,7 +116,7 @@ namespace Game.Tests
     public class GameCenterRuleTests : SystemsTest
     {
         [Fact]
-        public void ChecksRunAtMostEveryFiveSecondsAndPrestigeIsSentOnlyWhenComplete()
+        public void ChecksRunAtMostEveryFiveSecondsPurchasesCountForAMinuteAndPrestigeIsSentOnlyWhenComplete()
         {
             SaveManager.Load(false);
             new GameObject("GameCenter").AddComponent<GameCenter>();
@@ -134,6 +134,17 @@ namespace Game.Tests
             Save.numBlops = 4;
             Assert.Equal(90, Achievements()["blop_10k"], 3);
             Assert.Equal(new long[] { 3, 9 }, Scores("blops"));
+
+            // Purchases count for one minute: 6000 and 6000 more 61 s later are no investor, a
+            // third 6000 within that minute is.
+            Save.numBlops = 20000;
+            Save.numBlops = 14000; // within 5 s of the last check: only counted
+            Wait(61f);
+            Save.numBlops = 8000;
+            Assert.False(Achievements().ContainsKey("investor"));
+            Wait(5f);
+            Save.numBlops = 2000;
+            Assert.Equal(100, Achievements()["investor"]);
 
             Save.prestigeRank = 4; // prestige_5 is at 80%, and no partial progress is sent
             Dictionary<string, double> got = Achievements();

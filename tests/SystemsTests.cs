@@ -240,6 +240,8 @@ namespace Game.Tests
             Wait(0.3f);
             Assert.True(landed);
             Assert.False(flying.gameObject.activeSelf); // back in the pool
+            Object.FindObjectOfType<BlipPathGenerator>().TriggerParticle();
+            Assert.Same(flying, Assert.Single(pool, p => p.gameObject.activeSelf)); // and handed out again
 
             // Fixed waypoints from x 2 toward x -10: x = 2 + (-12 * percent + rangeX), each later
             // x takes the previous sign: 2, -7 + 2 = -5 -> 5, -10 -> 10; y = 1 + 2 * percent.
@@ -266,7 +268,7 @@ namespace Game.Tests
             Animator tumbler = upgrade.GetComponentInChildren<Animator>(true);
             bool done = false;
             upgrade.Trigger(() => done = true);
-            Assert.False(tumbler.IsTriggerSet("FireShopTumbler"));
+            Assert.Null(tumbler.LastTrigger);
             Engine.Step();
             Assert.Equal("FireShopTumbler", tumbler.LastTrigger);
             Wait(0.6f);

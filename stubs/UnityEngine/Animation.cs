@@ -1,5 +1,5 @@
 // Stand-in for the engine's animation, particles and renderers (UnityEngine): an Animator keeps its
-// parameters and the state last played (read back through IsTriggerSet/LastTrigger, stand-in API),
+// parameters and the state last played (the last trigger is read back through LastTrigger, stand-in API),
 // ParticleSystem.Emit counts into `emitted`, renderers only hold `enabled`. Nothing is drawn.
 using System.Collections.Generic;
 
@@ -14,20 +14,12 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
-        readonly HashSet<string> _triggers = new HashSet<string>();
         AnimatorStateInfo _state;
 
         /// <summary>The trigger set last (stand-in API).</summary>
         public string LastTrigger { get; private set; }
 
-        /// <summary>Set and not reset; no state machine consumes triggers here (stand-in API).</summary>
-        public bool IsTriggerSet(string name) => _triggers.Contains(name);
-
-        public void SetTrigger(string name)
-        {
-            _triggers.Add(name);
-            LastTrigger = name;
-        }
+        public void SetTrigger(string name) => LastTrigger = name;
 
         public void SetBool(string name, bool value) => _bools[name] = value;
         public bool GetBool(string name) => _bools.TryGetValue(name, out bool v) && v;

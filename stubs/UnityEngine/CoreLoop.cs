@@ -252,12 +252,11 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static int frameCount { get; private set; }
-        public static float timeScale { get; set; } = 1f;
 
         internal static void Advance(float dt)
         {
             unscaledDeltaTime = dt;
-            deltaTime = dt * timeScale;
+            deltaTime = dt;
             s_time += deltaTime;
             s_unscaled += dt;
             frameCount++;
@@ -268,7 +267,6 @@ namespace UnityEngine
             s_time = s_unscaled = 0;
             deltaTime = unscaledDeltaTime = 0f;
             frameCount = 0;
-            timeScale = 1f;
         }
     }
 

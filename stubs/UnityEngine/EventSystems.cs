@@ -39,7 +39,7 @@ namespace UnityEngine.EventSystems
                 if (!go.activeInHierarchy || !(go.transform is RectTransform rt)) continue;
                 var g = go.GetComponent<Graphic>();
                 var b = go.GetComponent<Button>();
-                if (!((g != null && g.enabled && g.raycastTarget) || (b != null && b.enabled))) continue;
+                if (!((g != null && g.enabled) || (b != null && b.enabled))) continue;
                 Vector3 p = rt.position;
                 if (Math.Abs(eventData.position.x - p.x) > rt.sizeDelta.x / 2 ||
                     Math.Abs(eventData.position.y - p.y) > rt.sizeDelta.y / 2) continue;

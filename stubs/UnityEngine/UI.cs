@@ -23,7 +23,6 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; } = true;
         public RectTransform rectTransform => transform as RectTransform;
     }
 

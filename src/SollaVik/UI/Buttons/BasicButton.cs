@@ -16,7 +16,6 @@ namespace SollaVik.UI.Buttons
 		public event Action<BasicButton> OnClick;
 
 		public Button button { get { return _button; } }
-		public bool isEnabled { get { return _isEnabled; } }
 
 
 

@@ -114,7 +114,7 @@ namespace Obvaria.BlipBlop.UI.Buttons
             }
 
             frenzyLevelCounter = level;
-            // The frenzy bonus text is only refreshed from here.
+            // The frenzy bonus text shows the new level.
             _bonusTextController.UpdateText();
         }
     }

@@ -15,17 +15,20 @@ namespace Obvaria.BlipBlop.UI.Panels.LevelPrestigeInfo
 
         public void Open(float offset)
         {
+            StopAllCoroutines();
             Play(_timelineOpen, _timelineClose, offset);
         }
 
         public void Close(float offset)
         {
+            StopAllCoroutines();
             Play(_timelineClose, _timelineOpen, offset);
         }
 
         /// <summary>
         /// A negative offset starts that far into the timeline, a positive one waits that long.
-        /// The other timeline is stopped so the two never drive the widget at once.
+        /// The other timeline, and one still waiting, are stopped so the two never drive the
+        /// widget at once.
         /// </summary>
         private void Play(PlayableDirector timeline, PlayableDirector other, float offset)
         {

@@ -173,7 +173,6 @@ namespace Game.Tests
         {
             WriteSave(s => { s.hasPressedNewGame = true; s.numBlops = 60; s.numLifetimeBlops = 60; });
             StartGame();
-            List<string> sounds = PlayedSounds();
             Assert.Equal("2", Shown("NextMultiplier"));
             // 2 * 12 * 2 = 48 folds to 50.
             Assert.Equal("50", Shown("MultiplierCost"));
@@ -185,7 +184,6 @@ namespace Game.Tests
             // Index 1: round(1.2) + 1 + 2 = 4 for 50 * round(1.44) + 50 = 100.
             Assert.Equal("4", Shown("NextMultiplier"));
             Assert.Equal("100", Shown("MultiplierCost"));
-            Assert.Contains("SFX/Purchase", sounds);
             // The upgrade flight has started and fired its tumbler.
             Assert.Equal("FireShopTumbler", System.Array.Find(Object.FindObjectsOfType<Animator>(), a => a.name == "Tumbler").LastTrigger);
         }

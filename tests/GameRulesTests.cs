@@ -77,11 +77,10 @@ namespace Game.Tests
         {
             WriteSave(s => { s.hasPressedNewGame = true; s.numBlops = 49; s.numLifetimeBlops = 60; });
             StartGame();
-            List<string> sounds = GameFlowTests.PlayedSounds();
 
             Tap("BuyVault");
             Wait(0.3f);
-            Assert.Equal(new[] { "SFX/Error" }, sounds);
+            Assert.Equal(("49", "50"), (Shown("Blops"), Shown("VaultCost")));
             Assert.Equal("49", Save.numBlops.ToString());
             Assert.Equal("0", Save.storageVaultSize.ToString());
             Assert.False(Save.storageVaultSizeIsFirstBought);

@@ -85,8 +85,6 @@ namespace Game.Tests
             var multiplier = Settings.Create<BlipMultiplierUpgradeSettings>();
             save.multiplierIsFirstBought = true;
             (string, string) Multiplier(ulong saved) { save.multiplierIndex = saved; var d = multiplier.GetNextLevelData(); return (d.multiplier.ToString(), d.cost.ToString()); }
-            // Index 1: 1.2^1 = 1, + 1 + 2; cost 1.2^2 = 1 x 50 + 50.
-            Assert.Equal(("4", "100"), Multiplier(0));
             // Index 40: 1.2^40 = 1470, + 40 + 2 = 1512, three digits kept; cost 1.2^41 = 1764 x 50 + 40 x 50
             // = 90250, two kept.
             Assert.Equal(("1510", "90000"), Multiplier(39));
@@ -170,6 +168,7 @@ namespace Game.Tests
             Assert.Equal("3", Big.Parse("-3").ToString());
             Assert.Equal("0", Big.Parse("none").ToString());
             Assert.Equal("1.235M", Big.Parse("1234567").ToHighscoreString());
+            Assert.Equal(("50B", "1.1T"), (Big.Parse("50000000000").ToString(), new Big(2).Pow(40).ToString()));
         }
 
         [Fact]

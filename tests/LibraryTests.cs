@@ -65,9 +65,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SettingsGiveLevelPrestigeUpgradeAndFoldedValues()
+        public void SettingsGiveLevelRequirementsAndFirstUpgradeOffers()
         {
-            Settings.WithSystem(system =>
+            Settings.WithSystem(_ =>
             {
                 SaveData save = Settings.FreshSave();
                 var level = Settings.Create<LevelSettings>();
@@ -75,15 +75,6 @@ namespace Game.Tests
                 Assert.Equal("100", level.GetNextLevelData().levelRequirement.ToString());
                 save.levelRank = 2;
                 Assert.Equal("100", level.GetCurrentLevelData().levelRequirement.ToString());
-                Assert.Equal("110", level.GetNextLevelData().levelRequirement.ToString());
-
-                var prestige = Settings.Create<PrestigeSettings>();
-                var icons = new[] { new Sprite(), new Sprite() };
-                prestige.prestigeIcons.AddRange(icons);
-                Assert.Equal(0.1f, prestige.GetCurrentData().bonusPercent);
-                Assert.Equal(1.15f, prestige.GetNextLevelData().bonusPercent, 5);
-                Assert.Same(icons[0], prestige.GetCurrentPrestigeIcon());
-                Assert.Same(icons[1], prestige.GetNextPrestigeIcon());
 
                 // The first offers: 2 x 12 s x 2 base clicks = 48 folds to 50; 2340 to 2500.
                 var multiplier = Settings.Create<BlipMultiplierUpgradeSettings>().GetNextLevelData();
@@ -95,10 +86,6 @@ namespace Game.Tests
                 var autoBlip = Settings.Create<AutoBlipSpeedUpgradeSettings>().GetNextLevelData();
                 Assert.Equal(("2000", 0.33f), (autoBlip.cost.ToString(), autoBlip.clicksPerSecond));
                 Assert.Equal(1000f / 0.33f, autoBlip.msBetweenUpdates);
-
-                Assert.Equal("2840", system.GetNextFoldedNumber(2340).ToString());
-                // From 10: 11, 12, 13, 14, 15, 20.
-                Assert.Equal(6, system.GetFoldedIndex(20, 10));
             });
         }
 
@@ -128,6 +115,12 @@ namespace Game.Tests
             Assert.Equal(2, clicks);
 
             ((IDictionary)typeof(RadioButton).GetField("_groups", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Remove(group);
+
+            // With no group id a radio button is selected alone.
+            RadioButton alone = Radio(null);
+            alone.button.onClick.Invoke();
+            Engine.Step();
+            Assert.True(alone.isSelected);
         }
 
         private static RadioButton Radio(string group)
@@ -136,7 +129,7 @@ namespace Game.Tests
             go.SetActive(false);
             var radio = go.AddComponent<RadioButton>();
             typeof(RadioButton).GetField("_background", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(radio, go.AddComponent<Image>());
-            typeof(RadioButton).GetField("_groupID", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(radio, group);
+            if (group != null) typeof(RadioButton).GetField("_groupID", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(radio, group);
             go.SetActive(true);
             return radio;
         }

@@ -208,17 +208,24 @@ namespace Game.Tests
             Assert.Null(Shown("Blops"));
             Assert.Equal("Level and prestige", Shown("InfoTitle"));
 
-            // A persistent panel, as the inspector would set it, stays through HideAll.
+            // Persistent panels, as the inspector would set them, stay through HideAll.
             SplashPanel splash = UI.GetPanel<SplashPanel>();
-            SetField(splash, "_isPersistent", true);
-            SetField(splash, "_isHidingOtherPanels", false);
-            UI.Show<SplashPanel>();
+            NewGamePanel newGame = UI.GetPanel<NewGamePanel>();
+            foreach (BasePanel p in new BasePanel[] { splash, newGame })
+            {
+                SetField(p, "_isPersistent", true);
+                SetField(p, "_isHidingOtherPanels", false);
+                p.Show();
+            }
             Assert.Equal("LevelPrestigeInfoPanel", Panel);
             UI.HideAll();
             Assert.False(UI.GetPanel<LevelPrestigeInfoPanel>().isShowing);
             Assert.True(splash.isShowing);
+            // With no current panel, back shows the earlier entry.
+            UI.GoBack();
+            Assert.Equal("BlipPanel", Panel);
             UI.HideAllPersistentPanels();
-            Assert.False(splash.isShowing);
+            Assert.False(splash.isShowing || newGame.isShowing);
         }
     }
 

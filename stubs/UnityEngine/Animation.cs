@@ -1,6 +1,6 @@
 // Stand-in for the engine's animation, particles and renderers (UnityEngine): an Animator keeps its
 // parameters and the state last played (the last trigger is read back through LastTrigger, stand-in API),
-// ParticleSystem.Emit counts into `emitted`, renderers only hold `enabled`. Nothing is drawn.
+// renderers only hold `enabled`. Nothing is drawn or emitted.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -32,10 +32,7 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        /// <summary>Particles emitted so far (stand-in API).</summary>
-        public int emitted;
-
-        public void Emit(int count) => emitted += count;
+        public void Emit(int count) { }
     }
 
     public class Renderer : Component

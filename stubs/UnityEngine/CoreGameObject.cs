@@ -83,7 +83,7 @@ namespace UnityEngine
             {
                 var req = new List<Type>();
                 foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                    req.Add(rc.m_Type0);
+                    req.Add(rc.requiredType);
                 s_required[type] = required = req.ToArray();
             }
             foreach (Type r in required)

@@ -136,18 +136,20 @@ namespace UnityEngine
         static object New(Type t)
         {
             if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+            if (t == typeof(string)) return "";
             if (IsList(t)) return Activator.CreateInstance(t);
             if (!IsSerialClass(t)) return null;
             return t.GetConstructor(Flags & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
         }
 
-        /// <summary>As the serializer leaves them: no null list, array or [Serializable] class field.</summary>
+        /// <summary>As the serializer leaves them: no null list, array or [Serializable] class field, nor
+        /// string field of the game's classes.</summary>
         internal static void ApplyDefaults(object o, int depth = 0)
         {
             Type type = o.GetType();
             if (!s_defaults.TryGetValue(type, out FieldInfo[] fields))
-                s_defaults[type] = fields = Array.FindAll(Fields(type), f => f.FieldType.IsArray || IsList(f.FieldType) || IsSerialClass(f.FieldType));
+                s_defaults[type] = fields = Array.FindAll(Fields(type), f => (f.FieldType == typeof(string) && f.DeclaringType.Assembly != typeof(Object).Assembly) || f.FieldType.IsArray || IsList(f.FieldType) || IsSerialClass(f.FieldType));
             foreach (FieldInfo f in fields)
             {
                 object v = f.GetValue(o);

@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public static class Mathf
     {
-        public const float Epsilon = float.Epsilon;
-
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
         public static float Log(float f, float p) => (float)Math.Log(f, p);
         public static int Min(int a, int b) => a < b ? a : b;
@@ -19,9 +17,6 @@ namespace UnityEngine
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-
-        public static bool Approximately(float a, float b) =>
-            Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
 
         /// <summary>
         /// Deterministic 2D gradient noise in 0..1: each whole-number lattice point has a hashed

@@ -38,8 +38,8 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-        // As the engine: equal when closer than about 1e-5.
-        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
+        // Equal within a millionth, so float noise in a position is no move.
+        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-6f;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 
         public bool Equals(Vector3 o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z);
@@ -58,7 +58,7 @@ namespace UnityEngine
         public static Color white => new Color(1f, 1f, 1f);
         public static Color gray => new Color(.5f, .5f, .5f);
         public static Color cyan => new Color(0f, 1f, 1f);
-        public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f);
+        public static Color yellow => new Color(1f, 1f, 0f);
 
         public static Color LerpUnclamped(Color x, Color y, float t) =>
             new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
@@ -93,7 +93,8 @@ namespace UnityEngine
         {
             float along = Vector3.Dot(ray.direction, normal);
             float toPlane = -Vector3.Dot(ray.origin, normal) - distance;
-            if (Mathf.Approximately(along, 0f))
+            // A ray nearly along the plane never meets it.
+            if (Math.Abs(along) < 1e-6f)
             {
                 enter = 0f;
                 return false;

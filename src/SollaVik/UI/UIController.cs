@@ -211,9 +211,11 @@ namespace SollaVik.UI
 
         public void HideAllPersistentPanels(float delay = 0.0f)
         {
-            for (int i = 0, max = _persistentPanels.Count; i < max; ++i)
+            // A copy, as each Hide removes its panel from _persistentPanels.
+            BasePanel[] panels = _persistentPanels.ToArray();
+            for (int i = 0, max = panels.Length; i < max; ++i)
             {
-                _persistentPanels[i].Hide(delay);
+                panels[i].Hide(delay);
                 // Each persistent panel hides 0.05 s after the previous one, so with three panels
                 // the delays are 0, 0.05 and 0.1.
                 delay += 0.05f;
@@ -241,8 +243,8 @@ namespace SollaVik.UI
             _panelHistory[i].Show(0.0f);
 
             // A panel that hides others is left alone here; the panel shown in its place may hide
-            // it on its own show.
-            if (!prevPanel.isHidingOtherPanels)
+            // it on its own show. With no current panel there is none to hide.
+            if (prevPanel != null && !prevPanel.isHidingOtherPanels)
             {
                 prevPanel.Hide(0.0f);
             }

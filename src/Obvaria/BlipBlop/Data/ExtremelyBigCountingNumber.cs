@@ -227,9 +227,9 @@ namespace Obvaria.BlipBlop.Data {
 
         public ExtremelyBigCountingNumber Pow(ulong exp) {
             var result = new ExtremelyBigCountingNumber {
-                _counts = (ulong)(Math.Pow(((double)_counts / PRECISION_MULTIPLIER), exp) * PRECISION_MULTIPLIER),
                 _thousands = _thousands * exp,
             };
+            result.SetCounts(Math.Pow(((double)_counts / PRECISION_MULTIPLIER), exp));
             result.FixOverflow();
             return result;
         }
@@ -263,10 +263,20 @@ namespace Obvaria.BlipBlop.Data {
                 return;
             }
 
-            _counts = (ulong)(amount * PRECISION_MULTIPLIER);
             _thousands = GetThousands(m.Groups[2].Value);
+            SetCounts(amount);
 
             FixOverflow();
+        }
+
+        private void SetCounts(double amount) {
+            // Factors of 1000 move into _thousands while the amount is a double, as the cast to
+            // ulong would saturate from about 1.8 x 10^10.
+            while (amount >= 1000) {
+                amount /= 1000;
+                _thousands++;
+            }
+            _counts = (ulong)(amount * PRECISION_MULTIPLIER);
         }
 
 		private void FixOverflow() {

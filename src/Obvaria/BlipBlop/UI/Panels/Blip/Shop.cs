@@ -1,6 +1,5 @@
 using ScottGarland;
 using SollaVik;
-using SollaVik.Audio;
 using SollaVik.UI.Buttons;
 using Obvaria.BlipBlop.BlipParticles;
 using Obvaria.BlipBlop.Data;
@@ -8,7 +7,6 @@ using Obvaria.BlipBlop.Data.ScriptableObjects;
 using Obvaria.BlipBlop.Managers;
 using TMPro;
 using UnityEngine;
-using static SollaVik.Audio.AudioMessages;
 
 namespace Obvaria.BlipBlop.UI.Panels.Blip
 {
@@ -37,8 +35,6 @@ namespace Obvaria.BlipBlop.UI.Panels.Blip
         [SerializeField] private StorageVaultUpgradeSettings _storageVaultSettings;
         [SerializeField] private AutoBlipSpeedUpgradeSettings _autoBlipSpeedSettings;
         [SerializeField] private ShopUpgradePathGenerator _shopUpgradePathGenerator;
-
-        private static CPlayAudio _audioUIMsg = new CPlayAudio { channel = MixerChannels.UI };
 
         private void Awake()
         {
@@ -93,8 +89,6 @@ namespace Obvaria.BlipBlop.UI.Panels.Blip
 
             if (saveData.numBlops < cost)
             {
-                _audioUIMsg.path = "SFX/Error";
-                Messenger.Dispatch(_audioUIMsg);
                 return;
             }
 
@@ -126,8 +120,6 @@ namespace Obvaria.BlipBlop.UI.Panels.Blip
             }
 
             _shopUpgradePathGenerator.Trigger();
-            _audioUIMsg.path = "SFX/Purchase";
-            Messenger.Dispatch(_audioUIMsg);
         }
 
         /// <summary>

@@ -160,6 +160,12 @@ public class BonusTextController : MonoBehaviour
         }
         else
         {
+            // A countdown still running stops, so it does not show the bonus again.
+            if(bonusTimerCoroutine != null)
+            {
+                 StopCoroutine(bonusTimerCoroutine);
+                 bonusTimerCoroutine = null;
+            }
             _levelUpBonusParent.SetActive(false);
         }
     }

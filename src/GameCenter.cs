@@ -16,7 +16,7 @@ public class GameCenter : MonoBehaviour
     /// ReportAchievement skips these ids.
     /// </summary>
     static List<string> registeredAchievements = new List<string>();
-    static int highestBlopAchievement = 0;
+    static long highestBlopAchievement = 0;
     static int highestLevelAchievement = 0;
     static int highestPrestigeAchievement = 0;
     static int highestBlipUpgradeAchievement = 0;
@@ -184,10 +184,10 @@ public class GameCenter : MonoBehaviour
     }
 
     /// <summary>
-    /// The count comes in as an int, so no value can reach the 1b..1t targets in full. "blop_1t"
-    /// can never go past the int limit divided by 1e12.
+    /// The count comes in as a long, so a lifetime total past the int limit still reaches the
+    /// 1b..1t targets.
     /// </summary>
-    static public void ReportBlopAchievement (int blop)
+    static public void ReportBlopAchievement (long blop)
     {
         if (Social.localUser == null || !Social.localUser.authenticated) {
             return;
@@ -200,7 +200,6 @@ public class GameCenter : MonoBehaviour
         ReportAchievement ("blop_100k", Progress (blop, 100000));
         ReportAchievement ("blop_1m", Progress (blop, 1000000));
         ReportAchievement ("blop_1b", Progress (blop, 1000000000));
-        // The literal 1000000000000 is a long, and the int argument widens to long to match.
         ReportAchievement ("blop_1t", Progress (blop, 1000000000000));
 
         highestBlopAchievement = blop;
@@ -369,8 +368,7 @@ public class GameCenter : MonoBehaviour
             return;
         }
 
-        // The (int) cast drops the high bits of a lifetime count above int range.
-        ReportBlopAchievement ((int)lifetimeBlops);
+        ReportBlopAchievement (lifetimeBlops);
 
         if (Time.time - lastScoreSubmitTime < 5) {
             return;

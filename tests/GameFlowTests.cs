@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Obvaria.BlipBlop.Data;
 using SollaVik;
 using UnityEngine;
@@ -83,6 +84,8 @@ namespace Game.Tests
             Assert.Equal("LEVEL 2", Shown("LevelText"));
             // The star flies from the panel to the level widget as the panel hides.
             Assert.Contains("SFX/PrestigeStarFromCenterToCornerTransition", sounds);
+            // Its box background, faded out by the hide, is opaque again for the next showing.
+            Assert.Equal(1f, Object.FindObjectOfType<Obvaria.BlipBlop.UI.Panels.LevelReachedPanel>().GetComponentsInChildren<UnityEngine.UI.Image>(true).Single(i => i.name == "BoxBackground").color.a);
         }
 
         [Fact]

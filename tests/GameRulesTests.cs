@@ -70,6 +70,22 @@ namespace Game.Tests
             Assert.Equal(19, clicks);
             Assert.Equal("20", Save.numBlops.ToString());
             Assert.Equal("0", Save.storageVaultNumBlops.ToString());
+
+            // A vault that is not full counts the seconds since it was emptied: 100 s at 0.3 a
+            // second are 30 clicks.
+            Save._storageVaultTimestamp -= 100;
+            Save.StorageVaultEmptyComplete(5);
+            Assert.Equal(30, clicks);
+
+            // A full vault past the int range: a rate of zero counts no clicks, and one tick below
+            // one blop (2 a second of 1 blop) ends at the int limit.
+            Save.autoBlipClicksPerSecond = 0f;
+            Save.storageVaultSize = 3000000000L;
+            Save.StorageVaultEmptyComplete(3000000000L);
+            Assert.Equal(0, clicks);
+            Save.autoBlipClicksPerSecond = 2f;
+            Save.StorageVaultEmptyComplete(3000000000L);
+            Assert.Equal(int.MaxValue, clicks);
         }
 
         [Fact]

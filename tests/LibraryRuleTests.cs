@@ -45,6 +45,8 @@ namespace Game.Tests
             Assert.Equal("14", NumberUtils.BigIntegerPow(3.67f, 2).ToString());
             Assert.Equal("10", NumberUtils.BigIntegerPow(3.22f, 2).ToString());
             Assert.Equal("438", 1.5f.BigIntegerPow(15).ToString());
+            // Power 0 on the large path gives 1.
+            Assert.Equal("1", NumberUtils.BigIntegerPow(3f, 0).ToString());
             // A power that is negative as an int gives 0.
             Assert.Equal("0", NumberUtils.BigIntegerPow(2f, ulong.MaxValue).ToString());
         }
@@ -104,6 +106,9 @@ namespace Game.Tests
             Assert.Equal("4100000000", AutoBlip(99).cost.ToString());
             // Index 97: 1.2^97 x 50 = 2396353429, past int's range, which the float path's cast must hold.
             Assert.Equal("2300000000", AutoBlip(96).cost.ToString());
+            // A multiplier of 1 is no log base: the speed stays at the start speed.
+            autoBlip.clicksPerSecondMultiplier = 1f;
+            Assert.Equal((1f, 1000f), (AutoBlip(7).clicksPerSecond, AutoBlip(7).msBetweenUpdates));
         }
 
         [Fact]
@@ -129,6 +134,11 @@ namespace Game.Tests
             // Past the table: 2^(index + 1) x startSize and x startCost; 2^15 x 50 = 1638400.
             Assert.Equal(("640", "1600"), Next(3));
             Assert.Equal(("655360", "1600000"), Next(13));
+            // A size multiplier of 1 keeps the current size past the table instead of dropping to
+            // startSize.
+            vault.sizeMultiplier = 1f;
+            save.storageVaultSize = 160;
+            Assert.Equal("160", Next(3).Item1);
         }
 
         [Fact]

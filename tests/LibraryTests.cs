@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Obvaria.BlipBlop.Data;
@@ -12,6 +13,7 @@ using SollaVik.UI.Buttons;
 using SollaVik.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -51,6 +53,7 @@ namespace Game.Tests
             var million = ExtremelyBigCountingNumber.Parse("2.5M");
             Assert.Equal("1.5K", thousand.ToString());
             Assert.Equal("2.5M", new ExtremelyBigCountingNumber(2.5, "M").ToString());
+            Assert.Equal("500", new ExtremelyBigCountingNumber(0.5, "K").ToString());
 
             // 1.5K is 0.0015M next to 2.5M.
             Assert.Equal("2.5015M", million.Add(thousand).number);
@@ -113,6 +116,15 @@ namespace Game.Tests
             Assert.Equal(Color.gray, second.GetComponent<Image>().color);
             // The tap on the selected button raised nothing.
             Assert.Equal(2, clicks);
+
+            // A scene load destroys the buttons, which leave their group: selecting a new one no
+            // longer touches the selected old one.
+            SceneManager.RegisterScene("Empty", () => { });
+            SceneManager.LoadScene("Empty");
+            RadioButton third = Radio(group);
+            third.button.onClick.Invoke();
+            Engine.Step();
+            Assert.True(third.isSelected && second.isSelected);
 
             ((IDictionary)typeof(RadioButton).GetField("_groups", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Remove(group);
 
@@ -188,6 +200,14 @@ namespace Game.Tests
             Assert.Equal(new Vector3(1.26f, -2f, 0.25f), parsed);
             vector.Round(1);
             Assert.Equal(1.3f, vector.x);
+            // A comma decimal mark in the current culture changes neither the precision nor the
+            // vector's text and its parsing.
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            CultureInfo.CurrentCulture = comma;
+            Assert.Equal(2, NumberUtils.GetPrecision(2.25f));
+            Assert.Equal(new Vector3(1.3f, -2f, 0.2f), (Vector3)(VectorUtils.SerializableVector3)vector.ToString());
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 
             // 1920 px over an orthographic height of 2 x 5 units; the plane z = 5 lies ahead.
             var cam = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();

@@ -95,6 +95,14 @@ namespace Game.Tests
             Assert.Equal("BlipPanel", History());
             Assert.Equal("LevelPrestigeInfoPanel", Panel);
             Assert.True(UI.GetPanel<LevelPrestigeInfoPanel>().isShowing);
+
+            // A panel shown again from lower in the stack moves to its top: hidden, it is no
+            // longer current.
+            SetField(UI.GetPanel<SplashPanel>(), "_isHidingOtherPanels", false);
+            UI.Show<SplashPanel>();
+            UI.Show<LevelPrestigeInfoPanel>();
+            UI.Hide<LevelPrestigeInfoPanel>();
+            Assert.Equal("SplashPanel", Panel);
         }
     }
 
@@ -151,6 +159,12 @@ namespace Game.Tests
             Assert.Equal(100, got["prestige_1"]);
             Assert.False(got.ContainsKey("prestige_5"));
             Assert.Equal(new long[] { 4 }, Scores("prestige"));
+
+            // A lifetime total past the int range completes the billion.
+            Wait(5f);
+            Save.numLifetimeBlops = 3000000000L;
+            Save.numBlops = 1;
+            Assert.Equal(100, Achievements()["blop_1b"]);
         }
     }
 }

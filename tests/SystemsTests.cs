@@ -154,8 +154,11 @@ namespace Game.Tests
             Finger(4, TouchPhase.Began, 0f, 500f);
             Messenger.Dispatch(new CInputToggleAcceptingInput { isAcceptingInput = true });
             Finger(5, TouchPhase.Began, 0f, 500f);
+            // Each finger's up carries the hits of its own press down, not of the latest one.
+            Finger(6, TouchPhase.Began, 300f, 200f);
+            Finger(5, TouchPhase.Ended, 0f, 500f);
 
-            Assert.Equal(new[] { "down 3 Front,Back True", "move 3 Front,Back False", "up 3 Front,Back False", "down 5  False" }, log);
+            Assert.Equal(new[] { "down 3 Front,Back True", "move 3 Front,Back False", "up 3 Front,Back False", "down 5  False", "down 6 Front,Back True", "up 5  False" }, log);
         }
     }
 
@@ -226,6 +229,15 @@ namespace Game.Tests
             Assert.Equal("BlipPanel", Panel);
             UI.HideAllPersistentPanels();
             Assert.False(splash.isShowing || newGame.isShowing);
+
+            // Shown twice, a persistent panel is listed once: after its hide none is left to hide.
+            splash.Show();
+            splash.Show();
+            splash.Hide();
+            int hides = 0;
+            Messenger.AddListener<UIMessages.NHidePanelStart>(m => hides++);
+            UI.HideAllPersistentPanels();
+            Assert.Equal(0, hides);
         }
     }
 
@@ -250,10 +262,14 @@ namespace Game.Tests
             Object.FindObjectOfType<BlipPathGenerator>().TriggerParticle();
             Assert.Same(flying, Assert.Single(pool, p => p.gameObject.activeSelf)); // and handed out again
 
-            // Fixed waypoints from x 2 toward x -10: x = 2 + (-12 * percent + rangeX), each later
-            // x takes the previous sign: 2, -7 + 2 = -5 -> 5, -10 -> 10; y = 1 + 2 * percent.
+            // Fixed waypoints from a source at x 2 (not the generator) toward x -10: x = 2 + (-12 *
+            // percent + rangeX), each x takes the start's sign: 2, -7 + 2 = -5 -> 5, -10 -> 10;
+            // y = 1 + 2 * percent.
             RankPathGenerator star = Object.FindObjectOfType<RankPathGenerator>();
-            star.transform.position = new Vector3(2f, 1f, 0f);
+            star.transform.position = new Vector3(-4f, 5f, 0f);
+            Transform source = new GameObject("StarSource").transform;
+            source.position = new Vector3(2f, 1f, 0f);
+            SetField(star, "_source", source);
             Named<Transform>("Icon").position = new Vector3(-10f, 3f, 0f);
             SetField(star, "_wayPoints", new List<PathGenerator.WayPointData>
             {
@@ -341,18 +357,21 @@ namespace Game.Tests
             Assert.InRange(Named<Animator>("Stars").GetCurrentAnimatorStateInfo(0).normalizedTime, 1e-6f, 1f);
             Assert.False(Named<Transform>("GameCenterIcon").gameObject.activeSelf);
 
-            // The preloader neither renders nor animates while hidden; its Show starts only the
-            // animation and sends no message, so the current panel stays.
+            // The preloader neither renders nor animates while hidden; its Show starts the
+            // animation and shows the panel, whose camera renders once the show completes.
             PreloaderPanel preloader = UI.GetPanel<PreloaderPanel>();
             Animator loader = preloader.GetComponentInChildren<Animator>(true);
-            Assert.False(preloader.GetComponentInChildren<Camera>(true).enabled);
+            Camera camera = preloader.GetComponentInChildren<Camera>(true);
+            Assert.False(camera.enabled);
             Assert.False(loader.enabled);
             UI.Show<PreloaderPanel>();
             Assert.True(loader.enabled);
-            Assert.Equal("BlipPanel", Panel);
+            Assert.Equal("PreloaderPanel", Panel);
+            Wait(0.7f);
+            Assert.True(camera.enabled);
             UI.Hide<PreloaderPanel>();
             Wait(0.7f);
-            Assert.False(loader.enabled);
+            Assert.False(loader.enabled || camera.enabled);
 
             UI.Show<SplashPanel>();
             Assert.Equal("SplashPanel", Panel);

@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Ended }
+    public enum TouchPhase { Began, Moved, Ended, Canceled }
 
     public struct Touch
     {

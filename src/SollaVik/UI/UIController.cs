@@ -333,7 +333,11 @@ namespace SollaVik.UI
 
             if (p.isPersistent)
             {
-                _persistentPanels.Add(p);
+                // Added once, as a hide removes one entry.
+                if (!_persistentPanels.Contains(p))
+                {
+                    _persistentPanels.Add(p);
+                }
                 return;
             }
 
@@ -343,6 +347,9 @@ namespace SollaVik.UI
                 return;
             }
 
+            // A panel shown again from lower in the stack moves to the top, so the stack holds it
+            // once.
+            _panelStack.Remove(p);
             _panelStack.Add(p);
             _currentPanel = p;
 
@@ -367,7 +374,7 @@ namespace SollaVik.UI
                 return;
             }
 
-            // Removes the first occurrence only and leaves the history as it is.
+            // The stack holds each panel once; the history is left as it is.
             _panelStack.Remove(p);
 
             if (_panelStack.Count > 0)

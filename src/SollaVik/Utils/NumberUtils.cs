@@ -15,11 +15,12 @@ namespace SollaVik.Utils
 
         /// <summary>
         /// Counts the digits after the decimal point in the text form, and returns 1 for whole
-        /// numbers. For 2.25 that gives 2, and GetPrecisionTenfold gives 100.
+        /// numbers. For 2.25 that gives 2, and GetPrecisionTenfold gives 100. The text form is the
+        /// invariant one, so the point is "." in every culture.
         /// </summary>
         public static int GetPrecision(float value)
         {
-            string valueAsString = value.ToString();
+            string valueAsString = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
             string[] valueAsStringSplit = valueAsString.Split('.');
             if (valueAsStringSplit.Length <= 1)
             {
@@ -47,8 +48,9 @@ namespace SollaVik.Utils
             BigInteger calc = BigInteger.Pow((int)(baseNumber * powPrecision), power);
             BigInteger precisionpow = BigInteger.Pow(powPrecision, power);
             // This keeps two extra decimal digits, which are then used for rounding: 1.5^3 gives
-            // 3375 hundredths.
-            BigInteger weis = calc / (precisionpow / 100);;
+            // 3375 hundredths. Multiplying first keeps power 0, where precisionpow is 1, from
+            // dividing by zero.
+            BigInteger weis = calc * 100 / precisionpow;
             // Rounds up once the two extra digits reach 45, so 3375 becomes 3430 and then 34 after
             // dividing, where 0.75 rounds up to 34.
             if (weis%100 >= 45)

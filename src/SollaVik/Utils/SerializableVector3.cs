@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 namespace SollaVik.Utils
 {
@@ -47,15 +48,15 @@ namespace SollaVik.Utils
             /// </summary>
             public override string ToString()
             {
-                // Uses the current culture, so with a comma decimal mark this text can't be split
-                // back on commas by the string operator.
-                return String.Format("[{0},{1},{2}]", x, y, z);
+                // The invariant culture keeps "." as the decimal mark, so the string operator can
+                // split this text back on its commas.
+                return String.Format(CultureInfo.InvariantCulture, "[{0},{1},{2}]", x, y, z);
             }
 
             public string ToString(int floatPrecision)
             {
                 // Math.Round works on doubles here, and the float values are widened first.
-                return String.Format("[{0},{1},{2}]", Math.Round(x, floatPrecision), Math.Round(y, floatPrecision), Math.Round(z, floatPrecision));
+                return String.Format(CultureInfo.InvariantCulture, "[{0},{1},{2}]", Math.Round(x, floatPrecision), Math.Round(y, floatPrecision), Math.Round(z, floatPrecision));
             }
 
             public void Round(int floatPrecision)
@@ -82,11 +83,11 @@ namespace SollaVik.Utils
                 rValue = rValue.Replace("[", string.Empty).Replace("]", string.Empty).Replace(" ", string.Empty);
                 string[] values = rValue.Split(',');
 
-                // float.Parse follows the current culture; fewer than three parts throw an index
-                // error.
-                float x = float.Parse(values[0]);
-                float y = float.Parse(values[1]);
-                float z = float.Parse(values[2]);
+                // float.Parse reads the invariant culture, as ToString writes; fewer than three
+                // parts throw an index error.
+                float x = float.Parse(values[0], CultureInfo.InvariantCulture);
+                float y = float.Parse(values[1], CultureInfo.InvariantCulture);
+                float z = float.Parse(values[2], CultureInfo.InvariantCulture);
 
                 return (SerializableVector3)new Vector3(x, y, z);
             }

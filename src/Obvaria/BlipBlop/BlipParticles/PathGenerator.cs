@@ -8,7 +8,8 @@ using System;
 namespace Obvaria.BlipBlop.BlipParticles
 {
     /// <summary>
-    /// Builds a random waypoint path from this transform toward a target on the shared DOTweenPath.
+    /// Builds a random waypoint path from the source (this transform unless set) toward a target
+    /// on the shared DOTweenPath.
     /// </summary>
     public class PathGenerator : MonoBehaviour
     {
@@ -124,9 +125,9 @@ namespace Obvaria.BlipBlop.BlipParticles
                 _source = this.transform;
             }
 
-            // Both the start and the offset come from this transform, not from _source.
-            float sPosX = transform.position.x;
-            float sPosY = transform.position.y;
+            // Both the start and the offset come from _source.
+            float sPosX = _source.position.x;
+            float sPosY = _source.position.y;
 
             float tPosX = _target.position.x + _targetEndOffset.x - sPosX;
             float tPosY = _target.position.y + _targetEndOffset.y - sPosY;
@@ -141,11 +142,11 @@ namespace Obvaria.BlipBlop.BlipParticles
 
                 float posX = sPosX + (tPosX * wpData.pathPercent + UnityEngine.Random.Range(wpData.rangeX.x, wpData.rangeX.y));
 
-                // The first point sets the sign and each later x takes the previous point's sign.
-                // These are world x values, not offsets, so for example -3 after 2 becomes 3.
-                if (_isCheckingSign && i > 0)
+                // Each x takes the start point's sign. These are world x values, not offsets, so
+                // for example -3 from a start at 2 becomes 3.
+                if (_isCheckingSign)
                 {
-                    if (Mathf.Sign(posX) != Mathf.Sign(newPos.x))
+                    if (Mathf.Sign(posX) != Mathf.Sign(sPosX))
                     {
                         posX *= -1;
                     }

@@ -90,7 +90,7 @@ namespace Obvaria.BlipBlop.Controllers {
                 OnPressDown(touchID, position);
             } else if (phase == TouchPhase.Moved) {
                 OnPressMove(touchID, position);
-            } else if (phase == TouchPhase.Ended) {
+            } else if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) {
                 OnPressUp(touchID, position);
             }
         }
@@ -98,7 +98,7 @@ namespace Obvaria.BlipBlop.Controllers {
         private void OnPressDown(int touchID, Vector2 position) {
             bool hasHitUI = false;
             GetHitElementsInOrder(position, ref _cachedHits, ref hasHitUI);
-            SetCurrentTouchTargets(touchID, _cachedHits);
+            SetCurrentTouchTargets(touchID, new List<Transform>(_cachedHits));
 
             _msgDown.touchID = touchID;
             _msgDown.position = position;
@@ -114,9 +114,9 @@ namespace Obvaria.BlipBlop.Controllers {
             _msgMove.position = position;
             _msgMove.touchID = touchID;
             _msgMove.hasHitUI = false;
-            // Move and up reuse the hit list from the most recent press down, which may belong to
-            // another finger, and never report a UI hit.
-            _msgMove.sortedHitTargets = _cachedHits;
+            // Move and up send the hit list of this finger's own press down, and never report a UI
+            // hit.
+            _msgMove.sortedHitTargets = _touchTargetsByID[touchID];
             Messenger.Dispatch(_msgMove);
         }
 
@@ -126,7 +126,7 @@ namespace Obvaria.BlipBlop.Controllers {
             _msgUp.position = position;
             _msgUp.touchID = touchID;
             _msgUp.hasHitUI = false;
-            _msgUp.sortedHitTargets = _cachedHits;
+            _msgUp.sortedHitTargets = _touchTargetsByID[touchID];
             Messenger.Dispatch(_msgUp);
             // Clearing rather than removing the entry keeps the dictionary from shrinking, and
             // later moves or ups for this finger are ignored.
@@ -135,8 +135,7 @@ namespace Obvaria.BlipBlop.Controllers {
 
         private void SetCurrentTouchTargets(int touchID, List<Transform> targets) {
             if (_touchTargetsByID.ContainsKey(touchID)) {
-                // Stores a reference to the shared cached list, so every finger's entry points at
-                // whatever the latest press filled in.
+                // Each finger keeps its own copy of the hits of its press down.
                 _touchTargetsByID[touchID] = targets;
             } else {
                 _touchTargetsByID.Add(touchID, targets);

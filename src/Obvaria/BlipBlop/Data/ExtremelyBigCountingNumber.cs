@@ -49,9 +49,10 @@ namespace Obvaria.BlipBlop.Data {
 				return;
 			}
 
-            // No FixOverflow here, so a count below 1 with a postfix stays unnormalised.
+            // FixOverflow normalises a count below 1 with a postfix, so 0.5K is 500.
             _counts = (ulong)(counts * PRECISION_MULTIPLIER);
             _thousands = thousands;
+            FixOverflow();
         }
 
         [ShowInInspector]

@@ -392,23 +392,20 @@ namespace Obvaria.BlipBlop.Data
                     // BigInteger division can be used. For example, 0.5 clicks per second with a
                     // factor of 10 gives 5.
                     BigInteger bigInteger = new BigInteger(Mathf.RoundToInt(_autoBlipClicksPerSecond * precisionTenFold));
-                    // Each loop subtracts one tick's worth of blops. The loop is linear in size
-                    // divided by that step, and it never ends if the step rounds down to zero.
-                    while (num > 0)
-                    {
-                        num -= precisionTenFold * _multiplier / bigInteger;
-                        numTicks++;
-                    }
+                    // The size divided by one tick's worth of blops, in one division, so a tick
+                    // below one blop or a rate of zero (no ticks) needs no loop; a count past the
+                    // int range stays at its limit.
+                    BigInteger ticks = num * bigInteger / (precisionTenFold * _multiplier);
+                    numTicks = ticks > int.MaxValue ? int.MaxValue : int.Parse(ticks.ToString());
                 }
             }
             else
             {
                 int nowTimestamp = (int)(DateTime.Now - EPOCH_START).TotalSeconds;
                 int diff = nowTimestamp - _storageVaultTimestamp;
-                // If the rate is zero this is infinity, and the diff divided by it floors to zero
-                // ticks.
-                float clickTime = (1f / _autoBlipClicksPerSecond);
-                numTicks = Mathf.FloorToInt((float)diff / clickTime);
+                // Ticks are the seconds since the vault was emptied; the rate turns them into
+                // clicks below.
+                numTicks = diff;
             }
 
             Debug.Log($"[StorageVaultEmptyComplete] ==> numBlops = {numBlops}, {numTicks}");

@@ -180,6 +180,8 @@ namespace Obvaria.BlipBlop.Managers
         {
             Debug.Log("Deleted player data");
             SaveManager.DeleteSaveData();
+            // Fresh data in memory too, so a later save does not write the deleted data back.
+            SaveManager.Load(false);
         }
         
         private static AudioMessages.CPlayAudio _UIAudioMsg = new AudioMessages.CPlayAudio()

@@ -14,6 +14,7 @@ namespace Obvaria.BlipBlop.Managers
         public static void DeleteSaveData()
         {
             PlayerPrefs.DeleteKey(PREFS_KEY);
+            PlayerPrefs.Save();
         }
 
         public static void Save()
@@ -22,6 +23,8 @@ namespace Obvaria.BlipBlop.Managers
 
             string aJsonString = JsonUtility.ToJson(saveData);
             PlayerPrefs.SetString(PREFS_KEY, aJsonString);
+            // Written to disk now, so a save on pause outlasts the app being killed.
+            PlayerPrefs.Save();
         }
 
         /// <summary>

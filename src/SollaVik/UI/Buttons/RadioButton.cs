@@ -50,9 +50,10 @@ namespace SollaVik.UI.Buttons
 			if( string.IsNullOrEmpty( groupID ) == false )
 				SetGroupID( groupID );
 
-			// Applied without animation so the starting look is set at once. If _isSelected
-			// already holds its value, SetSelected returns early and nothing is applied.
-			SetSelected( _isSelected, false );
+			// Applied without animation so the starting look is set at once. The flag is flipped
+			// first, so SetSelected does not return early and applies the starting state.
+			_isSelected = !_isSelected;
+			SetSelected( !_isSelected, false );
 		}
 
         /// <summary>
@@ -122,7 +123,12 @@ namespace SollaVik.UI.Buttons
 		/// <param name="id">Identifier.</param>
 		public void SetGroupID( string id )
 		{
-			// The id argument is not used; registration always goes under the serialized groupID.
+			// Leaves its old group first, as a button is in one group at a time.
+			if( _groups.ContainsKey( groupID ) )
+				_groups[ groupID ].Remove( this );
+
+			_groupID = id;
+
 			if( _groups.ContainsKey( groupID ) )
 				_groups[ groupID ].Add( this );
 
@@ -131,6 +137,17 @@ namespace SollaVik.UI.Buttons
 				var list = new List<RadioButton>{ this };
 				_groups.Add( groupID, list ); 
 			}
+		}
+
+
+
+		/// <summary>
+		/// A destroyed button leaves its group, so the group's other buttons no longer touch it.
+		/// </summary>
+		void OnDestroy()
+		{
+			if( _groups.ContainsKey( groupID ) )
+				_groups[ groupID ].Remove( this );
 		}
 
 

@@ -29,12 +29,14 @@ namespace SollaVik.UI.Panels
         }
         
         /// <summary>
-        /// Show enables the loader animation and stops coroutines but does not call the base Show.
+        /// Show enables the loader animation and stops coroutines, then shows the panel as the
+        /// base does.
         /// </summary>
         public override void Show(float delay = 0f)
         {
             _loaderAnim.enabled = true;
             StopAllCoroutines();
+            base.Show(delay);
         }
 
         protected override void OnShowComplete()

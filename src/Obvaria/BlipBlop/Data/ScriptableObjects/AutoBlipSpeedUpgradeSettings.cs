@@ -83,11 +83,12 @@ namespace Obvaria.BlipBlop.Data.ScriptableObjects
         private AutoBlipGameData CalculateData(ulong index)
         {
             float speed = startClicksPerSecond;
-            if (index > 0)
+            // A multiplier of 1, the default, is no log base (log(1) = 0): the speed stays at the
+            // start speed.
+            if (index > 0 && clicksPerSecondMultiplier != 1f)
             {
                 // Speed is log base clicksPerSecondMultiplier of index times log base
-                // mysteriousReferenceSpeed of index, plus the start speed. With the default
-                // multiplier of 1 the first log divides by log(1) = 0.
+                // mysteriousReferenceSpeed of index, plus the start speed.
                 float referenceLog = Mathf.Log((float)index, mysteriousReferenceSpeed);
                 speed = Mathf.Log((float)index, clicksPerSecondMultiplier) * referenceLog + startClicksPerSecond;
             }

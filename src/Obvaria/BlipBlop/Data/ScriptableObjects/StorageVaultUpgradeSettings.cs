@@ -206,8 +206,10 @@ namespace Obvaria.BlipBlop.Data.ScriptableObjects
             else
             {
                 // Past the fixed table, size and cost grow as multiplier^(index+1). For example,
-                // costMultiplier 1.2 at index 1 gives 1.44 * 2000 = 2880 before rounding.
-                size = sizeMultiplier.BigIntegerPow(index + 1) * startSize;
+                // costMultiplier 1.2 at index 1 gives 1.44 * 2000 = 2880 before rounding. The size
+                // never drops below the current one, as with a size multiplier of 1.
+                BigInteger grownSize = sizeMultiplier.BigIntegerPow(index + 1) * startSize;
+                if (grownSize > size) size = grownSize;
 
                 cost = costMultiplier.BigIntegerPow(index + 1) * startCost;
             }

@@ -423,9 +423,9 @@ namespace Obvaria.BlipBlop.UI.Panels
         }
         
         /// <summary>
-        /// Returns every element to its start state: underlay and text hidden, star and lines fully
-        /// opaque, box and star scaled down. Called at initialise and after every hide, so the next
-        /// ShowTween animates from here.
+        /// Returns every element to its start state: underlay and text hidden, star, box background
+        /// and lines fully opaque, box and star scaled down. Called at initialise and after every
+        /// hide, so the next ShowTween animates from here.
         /// </summary>
         private void ResetAnimation()
         {
@@ -439,6 +439,7 @@ namespace Obvaria.BlipBlop.UI.Panels
             _lineBtm.rectTransform.DOKill();
             _txtTitle.DOKill();
             _txtBody.DOKill();             
+            _boxBackground.DOKill();
 
             var tmpColor = _underlay.color;
             tmpColor.a = 0;
@@ -455,6 +456,10 @@ namespace Obvaria.BlipBlop.UI.Panels
             tmpColor = _iconStar.color;
             tmpColor.a = 1;
             _iconStar.color = tmpColor;
+
+            tmpColor = _boxBackground.color;
+            tmpColor.a = 1;
+            _boxBackground.color = tmpColor;
 
             tmpColor = _lineTop.color;
             tmpColor.a = 1;
